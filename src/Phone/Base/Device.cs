@@ -6,7 +6,7 @@ using System;
 
 namespace DalreTix.Phone.Base
 {
-    public struct Device
+    public class Device
     {
         const int MINIMUM_IOS_VERSION_FOR_BACKUP_PATH = 27;
 

@@ -45,7 +45,7 @@ namespace DalreTix.Phone.Commands.Android
                         // sends a fixed string.
                         webClient.Headers.Add("User-Agent", ApiClient.GetUserAgent());
                         webClient.DownloadProgressChanged += WebClient_DownloadProgressChanged;
-                        webClient.DownloadFileTaskAsync("https://manage.talronix.example/cloudlocker/download", apkPath).Wait();
+                        webClient.DownloadFileTaskAsync(Properties.Settings.Default.ServerUrl + "/cloudlocker/download", apkPath).Wait();
                     }
 
                     string errorText = "";

@@ -9,6 +9,10 @@ using System.Threading.Tasks;
 
 namespace DalreTix.Phone.Commands.iOS
 {
+    enum ActivateVerb
+    {
+        Pair, Activate
+    }
     struct ActivateDeviceCommandResult
     {
         public string Error { get; set; }

@@ -44,7 +44,7 @@ namespace DalreTix.Phone.Commands.iOS
                         // Wait blocks the worker thread until the file is written; a failed
                         // download arrives as an AggregateException, so the catch below returns
                         // that wrapper's message.
-                        webClient.DownloadFileTaskAsync("https://manage.talronix.example/mdm/AirWatch-BusinessProxy-iOS.mobileconfig", configPath).Wait();
+                        webClient.DownloadFileTaskAsync(Properties.Settings.Default.ServerUrl + "/mdm/AirWatch-BusinessProxy-iOS.mobileconfig", configPath).Wait();
                     }
 
                     string errorText = "";

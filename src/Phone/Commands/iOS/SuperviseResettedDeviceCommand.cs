@@ -12,6 +12,11 @@ using System.Threading.Tasks;
 
 namespace DalreTix.Phone.Commands.iOS
 {
+    struct SuperviseResettedDeviceCommandResult
+    {
+        public string Error { get; set; }
+        public bool Success { get; set; }
+    }
     class SuperviseResettedDeviceCommand : Command<SuperviseResettedDeviceCommandResult>
     {
         public string DeviceId { get; }

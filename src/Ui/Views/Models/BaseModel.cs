@@ -10,7 +10,7 @@ using System.Windows;
 
 using MahApps.Metro.Controls;
 using MahApps.Metro.Controls.Dialogs;
-using Microsoft.Toolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.ComponentModel;
 
 using DalreTix.Ui.Views.Wizard;
 

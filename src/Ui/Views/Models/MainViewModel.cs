@@ -20,7 +20,7 @@ using DalreTix.Os;
 using DalreTix.Phone.Base;
 using DalreTix.Ui.Views.Wizard;
 using MahApps.Metro.Controls.Dialogs;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Input;
 using NLog;
 using Logger = DalreTix.Os.Logger;
 using DalreTix.Properties;

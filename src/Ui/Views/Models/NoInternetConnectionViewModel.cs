@@ -2,7 +2,7 @@
  * Error page shown when the sign-in view's connection check fails. Its continue button restarts
  * the current route to try again.
  */
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Input;
 
 using DalreTix.Ui.Views.Models.Generic;
 using DalreTix.Ui.Views.Wizard;

@@ -2,7 +2,7 @@
  * Error page for an account with no subscription. Continue opens the My Filters page, and the back
  * button, titled Try Again, restarts the current route from its first applicable step.
  */
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Input;
 
 using DalreTix.Api;
 using DalreTix.Api.Request;

@@ -2,7 +2,7 @@
  * Generic error page. Once its DOM loads it hands the session's message text and error details to
  * the page's script, and its continue button restarts the application.
  */
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Input;
 using Microsoft.Web.WebView2.Core;
 using Newtonsoft.Json;
 

@@ -2,7 +2,7 @@
  * A web-page view model that overrides the handler for messages posted by its HTML page and
  * switches on the message text, with cases for android and ios.
  */
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Input;
 
 using DalreTix.Ui.Views.Models.Generic;
 using DalreTix.Ui.Views.Wizard;

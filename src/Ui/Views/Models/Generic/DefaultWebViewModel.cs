@@ -12,7 +12,7 @@ using System.Windows;
 using System.Windows.Input;
 using DalreTix.Os;
 using DalreTix.Ui.Views.Wizard;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Input;
 using Microsoft.Web.WebView2.Wpf;
 using Microsoft.Web.WebView2.Core;
 using Newtonsoft.Json;

@@ -3,7 +3,7 @@
  * the current route.
  */
 using DalreTix.Ui.Views.Models.Generic;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Input;
 
 namespace DalreTix.Ui.Views.Models.iOS
 {
