@@ -9,6 +9,7 @@ using System.Net;
 using System.Net.Sockets;
 using DalreTix.ApiStub;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -48,7 +49,7 @@ namespace DalreTix.Tests
         public static void Devices(string tool, object devices) =>
             File.WriteAllText(Path.Combine(tool, "devices.json"), JsonConvert.SerializeObject(devices));
 
-        public static dynamic Read(string tool) =>
-            JsonConvert.DeserializeObject(File.ReadAllText(Path.Combine(tool, "devices.json")));
+        public static JToken Read(string tool) =>
+            JToken.Parse(File.ReadAllText(Path.Combine(tool, "devices.json")));
     }
 }

@@ -14,9 +14,11 @@ namespace DalreTix.Os
         {
             if (Path.DirectorySeparatorChar != '\\')
             {
-                // Off Windows the backslash paths the commands use are mapped, and a missing .exe
-                // is added as Windows does.
-                exe = exe.Replace('\\', '/');
+                // Off Windows the backslash paths the commands use are mapped and made absolute,
+                // and a missing .exe is added, as Windows does; a backslash in the arguments is
+                // doubled, since Mono reads it as an escape where Windows keeps it.
+                exe = Path.GetFullPath(exe.Replace('\\', '/'));
+                args = args.Replace("\\", "\\\\");
                 if (!File.Exists(exe) && File.Exists(exe + ".exe"))
                     exe += ".exe";
             }

@@ -49,7 +49,9 @@ static class Program
 
     static int Main(string[] args)
     {
-        var options = args.Where(a => a.StartsWith("--") && a.Contains("=")).ToDictionary(a => a.Substring(2, a.IndexOf('=') - 2), a => a.Substring(a.IndexOf('=') + 1).Trim('"'));
+        var options = new Dictionary<string, string>();
+        foreach (var a in args.Where(a => a.StartsWith("--") && a.Contains("=")))
+            options[a.Substring(2, a.IndexOf('=') - 2)] = a.Substring(a.IndexOf('=') + 1).Trim('"');
         var words = args.Where(a => !a.StartsWith("--")).ToList();
         var command = string.Join(" ", words.Take(2));
         var devices = File.Exists(statePath) ? JsonConvert.DeserializeObject<List<IosDevice>>(File.ReadAllText(statePath)) : new List<IosDevice>();
@@ -174,13 +176,13 @@ static class Program
                 Log("info", "restore complete, device is rebooting");
                 break;
             case "profile":
-                var profile = LocalPath(words[2]);
+                var profile = File.Exists(words[2]) ? words[2] : LocalPath(words[2]);
                 if (!File.Exists(profile))
                 {
                     Console.WriteLine("could not read profile " + profile);
                     return 1;
                 }
-                device.Profiles.Add(XDocument.Load(profile).Descendants("string").First().Value);
+                device.Profiles.Add(XDocument.Load(File.OpenRead(profile)).Descendants("string").First().Value);
                 Log("info", "profile installed");
                 break;
             default:
