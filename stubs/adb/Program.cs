@@ -95,7 +95,8 @@ static class Program
         }
         else if (args[2] == "install")
         {
-            var apk = args.Last().Trim('"').Replace('\\', Path.DirectorySeparatorChar);
+            var apk = args.Last().Trim('"');
+            apk = File.Exists(apk) ? apk : apk.Replace('\\', Path.DirectorySeparatorChar);
             Console.WriteLine("Performing Streamed Install");
             try
             {
