@@ -140,8 +140,17 @@ namespace DalreTix.Api
                 {
                     var path = Path.Combine(folder, entry.FullName);
                     Directory.CreateDirectory(Path.GetDirectoryName(path));
-                    if (entry.Name.Length > 0)
-                        entry.ExtractToFile(path, true);
+                    try
+                    {
+                        if (entry.Name.Length > 0)
+                            entry.ExtractToFile(path, true);
+                    }
+                    catch (IOException e) when (e.HResult == unchecked((int)0x80070020))
+                    {
+                        // A tool that is still running (go-ios's tunnel) can't be replaced; the
+                        // copy in use stays.
+                        Logger.Error(e);
+                    }
                 }
             }
         }

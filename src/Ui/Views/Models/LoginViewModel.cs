@@ -183,6 +183,7 @@ namespace DalreTix.Ui.Views.Models
             var result = await TryRetrieveToken();
             if (result != null)
             {
+                await ApiClient.DownloadAppData(result.AppSha1);
                 OnSuccessfulLogin();
             }
         }
