@@ -44,11 +44,16 @@ namespace DalreTix.Tests
             var result = await new InstallApkCommand("R58M", folder).Run();
             Assert.True(result.Success, result.Error);
             Assert.True((await new DeviceInfoCommand("R58M").Run()).IsApkInstalled);
+
+            Assert.False((await new InstallApkCommand("GONE", folder).Run()).Success);
         }
 
         [Fact]
-        public async Task PermissionsAreGranted()
+        public async Task PermissionsAreGrantedOnlyWhenTheAppIsThere()
         {
+            Phone(new object[0]);
+            Assert.False((await new GrantPermissionsCommand("R58M").Run()).Success);
+
             Phone(new object[0], DeviceInfoCommand.APK_PACKAGE_NAME);
             Assert.True((await new GrantPermissionsCommand("R58M").Run()).Success);
             Assert.Equal("org.talronix.locker android.permission.SYSTEM_ALERT_WINDOW", (string)Stand.Read(tool)[0]["Permissions"][0]);

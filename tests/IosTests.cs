@@ -60,6 +60,7 @@ namespace DalreTix.Tests
             Assert.True(await ApiClient.TryPutSerialNumber(device, "Ann", "Lee"));
 
             Assert.True((await new ResetDeviceCommand("a1").Run()).Success);
+            Assert.Equal("iPhone", (await Info("a1")).Name);
             Assert.False((await new SuperviseResettedDeviceCommand("a1").Run()).Success);
             Assert.True((await new ActivateDeviceCommand("a1", ActivateVerb.Activate).Run()).Success);
             var supervise = await new SuperviseResettedDeviceCommand("a1").Run();

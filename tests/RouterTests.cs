@@ -44,6 +44,7 @@ namespace DalreTix.Tests
             Assert.Same(Routes.Ios.Steps[8], router.NextPage(session));
             Assert.Same(Routes.Ios.Steps[5], router.PreviousPage(session));
             Assert.Same(Routes.Ios.Steps[1], router.PreviousPage(session));
+            Assert.Same(Routes.Ios.Steps[0], router.PreviousPage(session));
             Assert.Null(router.PreviousPage(session));
 
             router.RestartCurrentRoute();

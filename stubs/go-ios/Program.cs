@@ -100,6 +100,8 @@ static class Program
                     Console.WriteLine("StartSession failed: {EnableSessionSSL:false Request: SessionID: Error:}");
                     return 1;
                 }
+                if (!device.Activated)
+                    Console.WriteLine("WARN device is not activated");
                 Console.WriteLine(JsonConvert.SerializeObject(new { device.DeviceClass, device.DeviceName, device.SerialNumber, device.ProductVersion, UniqueDeviceID = device.Udid }));
                 return 0;
             case "lockdown":

@@ -60,7 +60,7 @@ namespace DalreTix.Phone.Commands.Android
                         case PROP_KEY_DEVICE_MANUFACTURER:
                         {
                                 // Capitalizes the first letter, so example becomes Example.
-                                brand = value[0].ToString().ToUpper() + value.Substring(1);
+                                brand = value.Length > 0 ? value[0].ToString().ToUpper() + value.Substring(1) : value;
                                 break;
                         }
                         case PROP_KEY_DEVICE_NAME:

@@ -35,7 +35,7 @@ namespace DalreTix.Phone.Commands.Android
                     // changing it there changes the package granted here.
                     Shell.Run(".\\adb\\adb.exe", $"-s {deviceId} shell pm grant {DeviceInfoCommand.APK_PACKAGE_NAME} android.permission.SYSTEM_ALERT_WINDOW", true, (line) =>
                     {
-                        errorText = "";
+                        errorText += line + "\n";
                     });
                     return new GrantPermissionsResult() { Error = errorText, Success = errorText.Length == 0 };
                 }

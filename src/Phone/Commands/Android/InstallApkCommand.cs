@@ -53,7 +53,8 @@ namespace DalreTix.Phone.Commands.Android
                     // data.
                     Shell.Run(".\\adb\\adb.exe", $"-s {deviceId} install -r \"{apkPath}\"", true, (line) =>
                     {
-                        errorText = "";
+                        if (line.Contains("Failure") || line.StartsWith("adb: "))
+                            errorText += line + "\n";
                     });
                     return new InstallApkResult() { Error = errorText, Success = errorText.Length == 0 };
                 }

@@ -65,9 +65,9 @@ namespace DalreTix.Phone.Commands.iOS
                         isPaired = false;
                         return;
                     }
-                    // Lines with uppercase ERROR are ignored; any other line is parsed as the info
-                    // JSON.
-                    if (deviceClassOutput.Contains("ERROR") == false)
+                    // Lines with uppercase ERROR are ignored; a line that carries DeviceClass is
+                    // parsed as the info JSON.
+                    if (deviceClassOutput.Contains("ERROR") == false && deviceClassOutput.Contains("\"DeviceClass\""))
                         deviceInfo = JObject.Parse(deviceClassOutput);
                 });
 

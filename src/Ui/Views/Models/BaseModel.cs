@@ -75,7 +75,7 @@ namespace DalreTix.Ui.Views.Models
             settings.AffirmativeButtonText = "Ok";
 
             var loginResult = await DialogManager.ShowLoginAsync((MetroWindow)MainWindow, title, message, settings);
-            return loginResult.Password;
+            return loginResult?.Password;
         }
 
         // call options:

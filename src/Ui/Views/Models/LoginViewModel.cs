@@ -107,12 +107,20 @@ namespace DalreTix.Ui.Views.Models
             ShowProgress();
 
             var request = new ActivateByEmailRequest() {
-                Email = this.Email
+                Email = this.Email.Trim()
             };
-            // Asks the server to send the authorization mail. Only the status code is checked; the
-            // response body is not read.
-            var response = await ApiClient.Client.PostAsJsonAsync("/api/v1/user/activation/email", request);
-            if (response.IsSuccessStatusCode)
+            // Asks the server to send the authorization mail. Only the status code is checked, and a
+            // request that throws counts as an error status; the response body is not read.
+            HttpResponseMessage response = null;
+            try
+            {
+                response = await ApiClient.Client.PostAsJsonAsync("/api/v1/user/activation/email", request);
+            }
+            catch (Exception e)
+            {
+                Logger.Error(e);
+            }
+            if (response != null && response.IsSuccessStatusCode)
             {
                 Message = "Authorization message sent. Check your e-mail.";
                 StartWatchingForToken();
@@ -178,13 +186,22 @@ namespace DalreTix.Ui.Views.Models
 
         private async void Timer_Tick(object sender, EventArgs e)
         {
-            // Each tick posts one check. A null result (error status or empty body) just waits for
-            // the next tick ten seconds later.
-            var result = await TryRetrieveToken();
-            if (result != null)
+            // Each tick posts one check. A null result (error status or empty body), a failed
+            // request or a failed app data download just waits for the next tick ten seconds later.
+            try
             {
-                await ApiClient.DownloadAppData(result.AppSha1);
-                OnSuccessfulLogin();
+                var result = await TryRetrieveToken();
+                if (result != null)
+                {
+                    if (await ApiClient.DownloadAppData(result.AppSha1))
+                        OnSuccessfulLogin();
+                    else
+                        Error = "Failed to download app data. Please check your internet connection.";
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger.Error(ex);
             }
         }
 
@@ -206,6 +223,7 @@ namespace DalreTix.Ui.Views.Models
                 {
                     Error = "Failed to download app data. Please check your internet connection.";
                     HideProgress();
+                    return;
                 } 
                 OnSuccessfulLogin();
             }

@@ -47,7 +47,7 @@ namespace DalreTix.Ui.Views.Wizard
         public WizardPage PreviousPage(Models.SessionState state)
         {
             currentStepIndex--;
-            while (currentStepIndex > 0)
+            while (currentStepIndex >= 0)
             {
                 var step = currentRoute.Steps[currentStepIndex];
                 if (step.IsApplicable(state))
