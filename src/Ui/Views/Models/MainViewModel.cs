@@ -155,9 +155,9 @@ namespace DalreTix.Ui.Views.Models
                     }
                     if (Version.Parse(version).CompareTo(Assembly.GetExecutingAssembly().GetName().Version) > 0)
                     {
-                        var response2 = await this.MainWindow.ShowMessageAsync("Update available!", "New app version is available. Download now?",
+                        var answer = await this.MainWindow.ShowMessageAsync("Update available!", "New app version is available. Download now?",
                             MessageDialogStyle.AffirmativeAndNegative);
-                        if (response2 == MessageDialogResult.Affirmative)
+                        if (answer == MessageDialogResult.Affirmative)
                         {
                             Process.Start("https://manage.example/ios-supervisor/download/latest");
                         }

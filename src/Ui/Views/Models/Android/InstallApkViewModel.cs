@@ -46,8 +46,8 @@ namespace DalreTix.Ui.Views.Models.Android
         /// </summary>
         public async void StartInstalling()
         {
-            var ruslt = await this.ShowYesNoDialog("This will download and install the AppLocker APK.", "App installation");
-            if (ruslt == MessageDialogResult.Negative)
+            var answer = await this.ShowYesNoDialog("This will download and install the AppLocker APK.", "App installation");
+            if (answer == MessageDialogResult.Negative)
             {
                 MainWindow.SessionState.MessageText = "App installation is required to proceed.";
                 return;
