@@ -46,7 +46,7 @@ namespace DalreTix.Phone.Base
             }
             try
             {
-                var obj = JObject.Parse(json);
+                JObject.Parse(json);
                 return JsonConvert.DeserializeObject<GoIosJsonMessage>(json);
             }
             catch(JsonReaderException e)

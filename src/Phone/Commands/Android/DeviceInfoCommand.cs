@@ -39,9 +39,6 @@ namespace DalreTix.Phone.Commands.Android
                 string name = "";
                 string brand = "";
                 var isSupervised = false;
-                Device.DeviceType type = Device.DeviceType.Android;
-                string serialNumber = deviceId;
-                bool isFindMyEnabled = false;
                 bool isApkInstalled = false;
                 bool hasActiveAccounts = false;
 
@@ -79,7 +76,7 @@ namespace DalreTix.Phone.Commands.Android
                         isSupervised = true;
                 });
 
-                Shell.Run(".\\adb\\adb.exe", $"-s {deviceId} shell pm path org.talronix.locker", true, (line) =>
+                Shell.Run(".\\adb\\adb.exe", $"-s {deviceId} shell pm path {APK_PACKAGE_NAME}", true, (line) =>
                 {
                     if (line.Contains("package:"))
                         isApkInstalled = true;
@@ -92,10 +89,10 @@ namespace DalreTix.Phone.Commands.Android
                 {
                     Id = deviceId,
                     Name = brand + $" ({name})",
-                    Type = type,                    
+                    Type = Device.DeviceType.Android,
                     IsApkInstalled = isApkInstalled,
-                    SerialNumber = serialNumber,
-                    IsFindMyEnabled = isFindMyEnabled,
+                    SerialNumber = deviceId,
+                    IsFindMyEnabled = false,
                     IsSuperVised = isSupervised,
                     HasActiveAccounts = hasActiveAccounts
                 };

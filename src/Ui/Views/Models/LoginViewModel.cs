@@ -218,8 +218,7 @@ namespace DalreTix.Ui.Views.Models
             var result = await TryRetrieveToken();
             if (result != null)
             {
-                var data = await ApiClient.DownloadAppData(result.AppSha1);
-                if (!data)
+                if (!await ApiClient.DownloadAppData(result.AppSha1))
                 {
                     Error = "Failed to download app data. Please check your internet connection.";
                     HideProgress();

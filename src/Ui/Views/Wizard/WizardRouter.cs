@@ -22,10 +22,7 @@ namespace DalreTix.Ui.Views.Wizard
 
         public WizardPage ErrorPage(PageTags tag)
         {
-            var page = Routes.ErrorPages.FirstOrDefault(p => p.Tag == tag);
-            if (page != null)
-                return page;
-            return null;
+            return Routes.ErrorPages.FirstOrDefault(p => p.Tag == tag);
         }
 
         public WizardPage NextPage(Models.SessionState state)
