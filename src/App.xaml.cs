@@ -15,7 +15,7 @@ namespace DalreTix
             base.OnStartup(e);
         }
 
-        public static void EnabledGrayLogLogging(bool enabled)
+        public static void EnableGrayLogLogging(bool enabled)
         {
             Logger.EnableGrayLog(enabled);
         }

@@ -45,7 +45,7 @@ namespace DalreTix.Ui.Views.Models
                 Settings.Default.ShareLogs = value;
                 Settings.Default.Save();
                 OnPropertyChanged(nameof(ShareLogGranted));
-                App.EnabledGrayLogLogging(ShareLogGranted);
+                App.EnableGrayLogLogging(ShareLogGranted);
             }
         }
         /// <summary>
@@ -116,15 +116,15 @@ namespace DalreTix.Ui.Views.Models
 
                 //if this is the first time, ask user to share logs
                 var result = await this.ShowYesNoDialog("Do you want to share the app logs with TalroNix?", "Share Logs");
-                if (result == MahApps.Metro.Controls.Dialogs.MessageDialogResult.Affirmative)
+                if (result == MessageDialogResult.Affirmative)
                 {
                     ShareLogGranted = true;
-                    App.EnabledGrayLogLogging(true);
+                    App.EnableGrayLogLogging(true);
                 }
             }
             else
             {
-                App.EnabledGrayLogLogging(ShareLogGranted);
+                App.EnableGrayLogLogging(ShareLogGranted);
             }
 
         }

@@ -79,7 +79,7 @@ namespace DalreTix.Ui.Views.Models.Generic
                     return await webView2.ExecuteScriptAsync(script);
                 }
 			}
-			catch (global::System.Exception ex) { 
+			catch (Exception ex) { 
 				Logger.Error("ExecuteScriptAsync error " + ex.Message);
 			}
 			return "";
