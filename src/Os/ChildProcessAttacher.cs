@@ -17,10 +17,11 @@ namespace DalreTix.Os
 
         /// <summary>
         /// These structures mirror the Win32 layouts field for field; order and types must stay as
-        /// they are, since Marshal.SizeOf(EXT) is passed as the buffer length.
+        /// they are, since the size of JOBOBJECT_EXTENDED_LIMIT_INFORMATION is passed as the buffer
+        /// length.
         /// </summary>
         [StructLayout(LayoutKind.Sequential)]
-        struct BASIC
+        struct JOBOBJECT_BASIC_LIMIT_INFORMATION
         {
              public Int64 PerProcessUserTimeLimit, PerJobUserTimeLimit;  
              public uint LimitFlags;    
@@ -33,16 +34,16 @@ namespace DalreTix.Os
         }
 
         [StructLayout(LayoutKind.Sequential)]
-        struct IO
+        struct IO_COUNTERS
         {
              public UInt64 ReadOperationCount, WriteOperationCount, OtherOperationCount, ReadTransferCount, WriteTransferCount, OtherTransferCount; 
         }
 
         [StructLayout(LayoutKind.Sequential)]
-        struct EXT
+        struct JOBOBJECT_EXTENDED_LIMIT_INFORMATION
         {
-             public BASIC Basic;  
-             public IO Io;   
+             public JOBOBJECT_BASIC_LIMIT_INFORMATION Basic;  
+             public IO_COUNTERS Io;   
              public UIntPtr ProcessMemoryLimit, JobMemoryLimit, PeakProcessMemoryUsed, PeakJobMemoryUsed;
         }
 
@@ -58,11 +59,11 @@ namespace DalreTix.Os
         private static IntPtr Create()
         {
             var job = CreateJobObject(IntPtr.Zero, null);
-            var info = new EXT();
+            var info = new JOBOBJECT_EXTENDED_LIMIT_INFORMATION();
             // Only LimitFlags is set; all other fields stay zero.
             info.Basic.LimitFlags = 0x2000;
 
-            var length = Marshal.SizeOf(typeof(EXT));
+            var length = Marshal.SizeOf(typeof(JOBOBJECT_EXTENDED_LIMIT_INFORMATION));
             var extendedInfoPtr = Marshal.AllocHGlobal(length);
             // false because the fresh AllocHGlobal buffer holds no earlier structure to free.
             Marshal.StructureToPtr(info, extendedInfoPtr, false);
